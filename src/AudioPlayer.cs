@@ -225,7 +225,7 @@ public class AudioPlayer : MonoBehaviour
 		else
 		{
 			// Passing this lets the source call RemoveSound on finish, clearing m_source.
-			m_source = AudioManager.Instance.PlaySound(m_locationObject, m_audioSound, AudioPlaybackType.Random, m_pitchModifier, m_playOnDelay, this);
+			m_source = AudioManager.Instance.PlaySound(m_locationObject, m_audioSound, m_playbackType, m_pitchModifier, m_playOnDelay, this);
 		}
 	}
 

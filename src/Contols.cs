@@ -247,7 +247,7 @@ public class Contols : MonoBehaviour
         if(pin1.GetPinState() && !pin1.IsAbovePillar()) { Debug.Log("OnUpdate: pin1:  pinned and not above pillar "); return true;}
 
         // Pin2 pinned and not above pillar
-        if(pin2.GetPinState() && !pin2.IsAbovePillar()) { Debug.Log("OnUpdate: pin1:  pinned and not above pillar "); return true;}
+        if(pin2.GetPinState() && !pin2.IsAbovePillar()) { Debug.Log("OnUpdate: pin2:  pinned and not above pillar "); return true;}
 
         // Out of light
         if(pin1.m_currentLightLevel <= 0.0f || pin2.m_currentLightLevel <= 0.0f) { Debug.Log("OnUpdate: out of light"); return true; }
