@@ -80,10 +80,12 @@ public static class Program
 		IEnumerable<string> sounds = Object.FindObjectsOfType<AudioSourceObject>()
 			.Where(s => s.IsActive() && s.GetAudioSource().isPlaying)
 			.Select(s => s.GetAudioType() + " " + s.GetVolume().ToString("F2", CultureInfo.InvariantCulture));
-		return string.Format(CultureInfo.InvariantCulture, "t={0:F2} | {1} | {2} | camera {3} {4} | crystals {5} | sounds: {6} | snapshot {7}",
+		IEnumerable<string> effects = Object.FindObjectsOfType<Pulse>().Select(p => "pulse " + p.transform.localScale.x.ToString("F2", CultureInfo.InvariantCulture))
+			.Concat(Object.FindObjectsOfType<DeathTimer>().Select(d => d.name));
+		return string.Format(CultureInfo.InvariantCulture, "t={0:F2} | {1} | {2} | camera {3} {4} | crystals {5} | effects: {6} | sounds: {7} | snapshot {8}",
 			Time.time, Describe("pin1", controls.pin1), Describe("pin2", controls.pin2), camera.transform.position,
 			camera.m_gameStarted ? "started" : "not started", Object.FindObjectsOfType<Crystal>().Length,
-			string.Join(", ", sounds), AudioManager.Instance.GetCurrentSnapshot() ?? "none");
+			string.Join(", ", effects), string.Join(", ", sounds), AudioManager.Instance.GetCurrentSnapshot() ?? "none");
 	}
 
 	static string Describe(string label, Pin pin)
