@@ -51,7 +51,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public float distance;
 
 		public Transform transform => collider.transform;
 	}
@@ -84,7 +83,7 @@ namespace UnityEngine
 				if (!inside && near >= 0 && near <= far && near <= best)
 				{
 					best = near;
-					hitInfo = new RaycastHit { collider = box, distance = near };
+					hitInfo = new RaycastHit { collider = box };
 				}
 			}
 			return hitInfo.collider != null;
