@@ -50,7 +50,6 @@ public static class Level
 			sound.m_fileName = type.ToString();
 			sound.m_audioMixerGroup = manager.m_defaultMixGroup;
 			sound.m_loop = type == AudioType.Soundtrack || type == AudioType.PlatformHover;
-			sound.m_minMaxPitch = new Vector2(1, 1);
 			float seconds = type == AudioType.Soundtrack ? 20 : type == AudioType.DeathSound ? 1 : 0.5f;
 			for (int clip = 0; clip < 3; clip++)
 			{

@@ -73,9 +73,7 @@ public class AudioManager : MonoBehaviour
 
 		if (m_objectParent == null)
 		{
-			// Instantiate clones the fresh GameObject, so the uncloned original stays in the scene
-			// root as an extra empty object.
-			m_objectParent = Instantiate((new GameObject()));
+			m_objectParent = new GameObject();
 			m_objectParent.transform.SetParent(gameObject.transform);
 			m_objectParent.name = "AudioSourceParent";
 		}

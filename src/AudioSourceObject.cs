@@ -17,6 +17,7 @@ public class AudioSourceObject : MonoBehaviour
 	private float m_delay;
 	private bool m_isDelay;
 	private Transform m_location = null;
+	private bool m_isFading;
 
 	// Loop Loops
 	private bool m_resetLoop = false;
@@ -132,12 +133,13 @@ public class AudioSourceObject : MonoBehaviour
 
 	public void StopAudioAfterFade(float seconds)
 	{
-		if (m_source == null || !m_source.isPlaying)
+		if (m_source == null || !m_source.isPlaying || m_isFading)
 		{
 			return;
 		}
 
 		// Fade to 0 then stop, then return
+		m_isFading = true;
 		AudioManager.Instance.FadeAudioClip(this, 0, seconds);
 		StartCoroutine(StopAudioAfterSeconds(seconds));
 	}
@@ -224,6 +226,7 @@ public class AudioSourceObject : MonoBehaviour
 		m_player = null;
 
 		m_isActive = false;
+		m_isFading = false;
 		m_type = AudioType.None;
 	}
 }

@@ -24,7 +24,7 @@ public class Sound : MonoBehaviour
 
 	// Defaults
 	public float m_volume = 1, m_dopplerLevel = 1;
-	public Vector2 m_minMaxPitch = new Vector2(1, 500);
+	public Vector2 m_minMaxPitch = new Vector2(1, 1);
 	public Vector2 m_minMaxDistance = new Vector2(5, 30);
 
 	public void AddAudioClip(AudioClip clip)

@@ -307,7 +307,9 @@ public class JobTests
 		Assert.Equal(0.2f, faded.GetVolume());
 		Assert.False(ending.IsActive());
 		Assert.True(Playing(AudioType.CrystalPickup).Single().GetAudioSource().isPlaying);
-		Program.Run("wait 0.5");
+		Program.Run("wait 0.35");
+		Assert.InRange(orphan.GetVolume(), 0.05f, 0.15f);
+		Program.Run("wait 0.15");
 		Assert.False(orphan.IsActive());
 
 		manager.CleanUpUnusedAudioSourceObjects();
