@@ -142,7 +142,7 @@ public class AudioPlayer : MonoBehaviour
 				PlaySound();
 				break;
 			case Type.PlayOnInterval:
-				// The first interval includes the start delay; later intervals at line 491 do not.
+				// The first interval includes the start delay; later intervals set in Update do not.
 				m_timer = m_playOnDelay + Random.Range(m_intervalMinTime, m_intervalMaxTime);
 				break;
 			default:
